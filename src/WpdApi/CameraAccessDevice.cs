@@ -5,7 +5,7 @@ using static PortableDeviceApiLib.PortableDeviceConstants;
 
 namespace WpdApi
 {
-    public partial class CameraAccess
+    public partial class CameraAccess : IPortableDeviceEventCallback
     {
         /// <summary>
         /// Drives the camera that WPD has opened.
@@ -14,6 +14,47 @@ namespace WpdApi
         public CameraAccess(PortableDevice device)
         {
             this.pDevice = GCHandle.ToIntPtr(GCHandle.Alloc(device));
+            device.Advise(0, this, null, out this.eventRegistrationCookie);
+        }
+
+        /// <summary>
+        /// Raises the CameraAccess event that answers the camera's event; other events are ignored.
+        /// </summary>
+        int IPortableDeviceEventCallback.OnEvent(PortableDeviceValues pEventParameters)
+        {
+            object eventId;
+            object value;
+            pEventParameters.GetValue(ref WPD_EVENT_PARAMETER_EVENT_ID, out eventId);
+            if (pEventParameters.GetValue(ref WPD_EVENT_PARAMETER_OPERATION_PROGRESS, out value) >= 0)
+            {
+                this.OnTransferProgress(Convert.ToInt32(value));
+            }
+            else if (WPD_EVENT_OBJECT_TRANSFER_REQUESTED.Equals(eventId))
+            {
+                pEventParameters.GetValue(ref WPD_OBJECT_ID, out value);
+                IntPtr objectId = Marshal.StringToHGlobalUni((string)value);
+                try
+                {
+                    this.OnTransferRequested(objectId);
+                }
+                finally
+                {
+                    Marshal.FreeHGlobal(objectId);
+                }
+            }
+            else if (WPD_EVENT_OBJECT_UPDATED.Equals(eventId))
+            {
+                this.OnSettingsChanged();
+            }
+            else if (WPD_EVENT_DEVICE_CAPABILITIES_UPDATED.Equals(eventId))
+            {
+                this.OnLensChanged();
+            }
+            else if (WPD_EVENT_DEVICE_REMOVED.Equals(eventId))
+            {
+                this.OnDeviceRemoved();
+            }
+            return 0;
         }
 
         /// <summary>

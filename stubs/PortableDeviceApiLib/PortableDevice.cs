@@ -27,6 +27,14 @@ namespace PortableDeviceApiLib
         public static _tagpropertykey WPD_PROPERTY_MTP_EXT_OPERATION_CODE = new _tagpropertykey { fmtid = WPD_MTP_EXT, pid = 1001 };
         public static _tagpropertykey WPD_PROPERTY_MTP_EXT_OPERATION_PARAMS = new _tagpropertykey { fmtid = WPD_MTP_EXT, pid = 1002 };
         public static _tagpropertykey WPD_PROPERTY_MTP_EXT_RESPONSE_CODE = new _tagpropertykey { fmtid = WPD_MTP_EXT, pid = 1003 };
+        public static _tagpropertykey WPD_EVENT_PARAMETER_EVENT_ID = new _tagpropertykey { fmtid = WPD_EVENT_PARAMETERS, pid = 3 };
+        public static _tagpropertykey WPD_EVENT_PARAMETER_OPERATION_PROGRESS = new _tagpropertykey { fmtid = WPD_EVENT_PARAMETERS, pid = 5 };
+        public static _tagpropertykey WPD_OBJECT_ID = new _tagpropertykey { fmtid = new Guid("EF6B490D-5CD8-437A-AFFC-DA8B60EE4A3C"), pid = 2 };
+
+        public static Guid WPD_EVENT_OBJECT_UPDATED = new Guid("1445A759-2E01-485D-9F27-FF07DAE697AB");
+        public static Guid WPD_EVENT_DEVICE_CAPABILITIES_UPDATED = new Guid("36885AA1-CD54-4DAA-B3D0-AFB3E03F5999");
+        public static Guid WPD_EVENT_OBJECT_TRANSFER_REQUESTED = new Guid("8D16A0A1-F2C6-41DA-8F19-5E53721ADBF2");
+        public static Guid WPD_EVENT_DEVICE_REMOVED = new Guid("E4CBCA1B-6918-48B9-85EE-02BE7C850AF9");
     }
 
     /// <summary>
@@ -52,6 +60,14 @@ namespace PortableDeviceApiLib
     }
 
     /// <summary>
+    /// Receives the camera's events.
+    /// </summary>
+    public interface IPortableDeviceEventCallback
+    {
+        int OnEvent(PortableDeviceValues pEventParameters);
+    }
+
+    /// <summary>
     /// The camera, as WPD has opened it.
     /// </summary>
     public class PortableDevice
@@ -60,6 +76,37 @@ namespace PortableDeviceApiLib
         /// The release stages the camera carried out, in order.
         /// </summary>
         public List<uint> ReleaseStages = new List<uint>();
+
+        List<IPortableDeviceEventCallback> callbacks = new List<IPortableDeviceEventCallback>();
+
+        /// <summary>
+        /// Registers a callback for the camera's events.
+        /// </summary>
+        public int Advise(uint dwFlags, IPortableDeviceEventCallback pCallback, PortableDeviceValues pParameters, out string ppszCookie)
+        {
+            this.callbacks.Add(pCallback);
+            ppszCookie = Guid.NewGuid().ToString("B");
+            return 0;
+        }
+
+        /// <summary>
+        /// What a person does with the camera: it sends the event, with one parameter where given,
+        /// to every registered callback.
+        /// </summary>
+        public void RaiseEvent(Guid eventId, _tagpropertykey? key = null, object value = null)
+        {
+            PortableDeviceValues parameters = new PortableDeviceValues();
+            parameters.SetValue(ref PortableDeviceConstants.WPD_EVENT_PARAMETER_EVENT_ID, eventId);
+            if (key.HasValue)
+            {
+                _tagpropertykey parameterKey = key.Value;
+                parameters.SetValue(ref parameterKey, value);
+            }
+            foreach (IPortableDeviceEventCallback callback in this.callbacks)
+            {
+                callback.OnEvent(parameters);
+            }
+        }
 
         /// <summary>
         /// Carries out a PTP operation: 0x9004 (release) answers 0x2001 (OK), any other operation

@@ -3,6 +3,7 @@ using System.Reflection;
 using CrtImplementationDetails;
 using PortableDeviceApiLib;
 using Xunit;
+using static PortableDeviceApiLib.PortableDeviceConstants;
 
 namespace WpdApi.Tests
 {
@@ -22,6 +23,41 @@ namespace WpdApi.Tests
             access.KeepCameraActive();
 
             Assert.Equal(new uint[] { 3, 0, 1, 1, 2, 14 }, camera.ReleaseStages);
+        }
+
+        [Fact]
+        public void CameraEventsRaiseTheirEvents()
+        {
+            PortableDevice camera = new PortableDevice();
+            CameraAccess access = new CameraAccess(camera);
+            List<string> fired = new List<string>();
+            access.SettingChange += (sender, e) => fired.Add(sender == access ? "settings" : "wrong sender");
+            access.LensChange += (sender, e) => fired.Add(sender == access ? "lens" : "wrong sender");
+            access.TransferRequest += (sender, e) => fired.Add(sender == access ? "request " + e.ObjectId : "wrong sender");
+            access.TransferProgress += (sender, e) => fired.Add(sender == access ? "progress " + e.ProgressPercentage : "wrong sender");
+
+            camera.RaiseEvent(System.Guid.NewGuid());
+            camera.RaiseEvent(WPD_EVENT_OBJECT_UPDATED);
+            camera.RaiseEvent(WPD_EVENT_DEVICE_CAPABILITIES_UPDATED);
+            camera.RaiseEvent(WPD_EVENT_OBJECT_TRANSFER_REQUESTED, WPD_OBJECT_ID, "o1");
+            camera.RaiseEvent(WPD_EVENT_OBJECT_TRANSFER_REQUESTED, WPD_EVENT_PARAMETER_OPERATION_PROGRESS, 40u);
+
+            Assert.Equal(new[] { "settings", "lens", "request o1", "progress 40" }, fired);
+        }
+
+        [Fact]
+        public void RemovedCameraIsCutOff()
+        {
+            PortableDevice camera = new PortableDevice();
+            CameraAccess access = new CameraAccess(camera);
+            bool removed = false;
+            access.DeviceRemoved += (sender, e) => removed = sender == access;
+
+            camera.RaiseEvent(WPD_EVENT_DEVICE_REMOVED);
+
+            Assert.True(removed);
+            Assert.Equal(unchecked((int)0x80004003), access.Release(1));
+            Assert.Empty(camera.ReleaseStages);
         }
 
         [Fact]
