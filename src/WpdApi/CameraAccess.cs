@@ -209,7 +209,7 @@ namespace WpdApi
         /// </summary>
         public static void UnInitializeCom() 
         {
-            Module1.CoUninitialize();
+            NativeMethods.CoUninitialize();
         }
     }
 }

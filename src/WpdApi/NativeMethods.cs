@@ -5,7 +5,7 @@ namespace WpdApi
     /// <summary>
     /// The module's native imports.
     /// </summary>
-    internal static class Module1
+    internal static class NativeMethods
     {
         [DllImport("ole32.dll")]
         internal static extern void CoUninitialize();
