@@ -92,50 +92,50 @@ namespace WpdApi
             Release(14, 0);
         }
         
-        protected void raise_SettingChange(object value0, global::System.EventArgs value1)
+        protected void raise_SettingChange(object sender, EventArgs e)
         {
             // Copying the handler first means a subscriber removed on another thread between the
             // null check and the call cannot cause a null invocation.
             EventHandler s = this.SettingChange;
             if ((s != null))
             {
-                s(value0, value1);
+                s(sender, e);
             }
         }
         
-        protected void raise_LensChange(object value0, global::System.EventArgs value1)
+        protected void raise_LensChange(object sender, EventArgs e)
         {
             EventHandler s = this.LensChange;
             if ((s != null))
             {
-                s(value0, value1);
+                s(sender, e);
             }
         }
         
-        protected void raise_DeviceRemoved(object value0, global::System.EventArgs value1)
+        protected void raise_DeviceRemoved(object sender, EventArgs e)
         {
             EventHandler s = this.DeviceRemoved;
             if ((s != null))
             {
-                s(value0, value1);
+                s(sender, e);
             }
         }
         
-        protected void raise_TransferRequest(object value0, TransferRequestEventArgs value1)
+        protected void raise_TransferRequest(object sender, TransferRequestEventArgs e)
         {
             EventHandler<TransferRequestEventArgs> s = this.TransferRequest;
             if ((s != null))
             {
-                s(value0, value1);
+                s(sender, e);
             }
         }
         
-        protected void raise_TransferProgress(object value0, ProgressChangedEventArgs value1)
+        protected void raise_TransferProgress(object sender, ProgressChangedEventArgs e)
         {
             EventHandler<ProgressChangedEventArgs> s = this.TransferProgress;
             if ((s != null))
             {
-                s(value0, value1);
+                s(sender, e);
             }
         }
         
