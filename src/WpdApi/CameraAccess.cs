@@ -148,7 +148,7 @@ namespace WpdApi
             EventArgs e = new EventArgs();
             if (!(lensChanged == null))
             {
-                lensChanged((object)this, e);
+                lensChanged(this, e);
             }
         }
         
@@ -158,14 +158,12 @@ namespace WpdApi
             EventArgs e = new EventArgs();
             if (!(settingChanged == null))
             {
-                settingChanged((object)this, e);
+                settingChanged(this, e);
             }
         }
         
-        private unsafe void OnDeviceRemoved()
+        private void OnDeviceRemoved()
         {   
-            // The pointer is read before the field is cleared and is not used afterwards.
-            void* voidPtr = this.pDevice.ToPointer();
             // Clearing the handle before raising DeviceRemoved means handlers already see a zero
             // device pointer.
             this.pDevice = IntPtr.Zero;
@@ -173,7 +171,7 @@ namespace WpdApi
             EventArgs e = new EventArgs();
             if (!(eventRemoved == null))
             {
-                eventRemoved((object)this, e);
+                eventRemoved(this, e);
             }
         }
 
@@ -182,10 +180,10 @@ namespace WpdApi
             EventHandler<ProgressChangedEventArgs> transferProgress = this.TransferProgress;
             // The percentage is passed through without range checking; the user state is always
             // null.
-            ProgressChangedEventArgs e = new ProgressChangedEventArgs(progressPercentage, (object)null);
+            ProgressChangedEventArgs e = new ProgressChangedEventArgs(progressPercentage, null);
             if (!(transferProgress == null))
             {
-                transferProgress((object)this, e);
+                transferProgress(this, e);
             }
         }
 
@@ -197,7 +195,7 @@ namespace WpdApi
             TransferRequestEventArgs e = new TransferRequestEventArgs(new string((char*)objectId.ToPointer()));
             if (!(transferRequest == null))
             {
-                transferRequest((object)this, e);
+                transferRequest(this, e);
             }
         }
 
