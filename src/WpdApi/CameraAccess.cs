@@ -146,7 +146,7 @@ namespace WpdApi
         {
             EventHandler lensChanged = this.LensChange;
             EventArgs e = new EventArgs();
-            if (!(lensChanged == null))
+            if (lensChanged != null)
             {
                 lensChanged(this, e);
             }
@@ -156,7 +156,7 @@ namespace WpdApi
         {
             EventHandler settingChanged = this.SettingChange;
             EventArgs e = new EventArgs();
-            if (!(settingChanged == null))
+            if (settingChanged != null)
             {
                 settingChanged(this, e);
             }
@@ -169,7 +169,7 @@ namespace WpdApi
             this.pDevice = IntPtr.Zero;
             EventHandler eventRemoved = this.DeviceRemoved;
             EventArgs e = new EventArgs();
-            if (!(eventRemoved == null))
+            if (eventRemoved != null)
             {
                 eventRemoved(this, e);
             }
@@ -181,7 +181,7 @@ namespace WpdApi
             // The percentage is passed through without range checking; the user state is always
             // null.
             ProgressChangedEventArgs e = new ProgressChangedEventArgs(progressPercentage, null);
-            if (!(transferProgress == null))
+            if (transferProgress != null)
             {
                 transferProgress(this, e);
             }
@@ -193,7 +193,7 @@ namespace WpdApi
             // The object id is read as a null-terminated UTF-16 string, so it must point to valid
             // terminated memory for the length of this call.
             TransferRequestEventArgs e = new TransferRequestEventArgs(new string((char*)objectId.ToPointer()));
-            if (!(transferRequest == null))
+            if (transferRequest != null)
             {
                 transferRequest(this, e);
             }
